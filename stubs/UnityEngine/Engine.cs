@@ -108,13 +108,21 @@ namespace UnityEngine
 
         static IEnumerable<T> active<T>() => objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components.OfType<T>()).ToList();
 
-        // Calls a message such as Update on a behaviour that is enabled on an active object.
+        // Calls a message such as Update on a behaviour that is enabled on an active object. As in
+        // the engine, an exception is shown and the game goes on.
         static void call(MonoBehaviour b, string message, params object[] args)
         {
             if (b.enabled && b.gameObject.activeInHierarchy)
             {
                 MethodInfo method = b.GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-                method?.Invoke(b, BindingFlags.DoNotWrapExceptions, null, method.GetParameters().Length == 0 ? null : args, null);
+                try
+                {
+                    method?.Invoke(b, BindingFlags.DoNotWrapExceptions, null, method.GetParameters().Length == 0 ? null : args, null);
+                }
+                catch (System.Exception e)
+                {
+                    log(e.GetType().Name + " in " + b.GetType().Name + "." + message + ": " + e.Message);
+                }
             }
         }
 
