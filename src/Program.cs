@@ -179,6 +179,9 @@ public static class Program
         Collider trigger = go.AddComponent<Collider>();
         trigger.isTrigger = true;
         trigger.radius = 0.1f;
+        StartLocation startLocation = go.AddComponent<StartLocation>();
+        startLocation.level = level;
+        startLocation.left = x < 0;
         return renderer;
     }
 }

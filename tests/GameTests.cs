@@ -35,6 +35,71 @@ public class GameTests
         Assert.All(manager.levelGOs.Skip(1), other => Assert.False(other.gameObject.activeSelf));
     }
 
+    void handsTo(Vector3 left, Vector3 right)
+    {
+        manager.player_SteamVR.handLeft.position = left;
+        manager.player_SteamVR.handRight.position = right;
+    }
+
+    static readonly Vector3 leftPad = new Vector3(-0.3f, 1, 0.5f), rightPad = new Vector3(0.3f, 1, 0.5f), together = new Vector3(0, 1, 0.5f);
+
+    // From the pads, through the maze for the given seconds, to the viruses touching.
+    void playLevel(float seconds)
+    {
+        handsTo(leftPad, rightPad);
+        Engine.run(0.7f + seconds);
+        handsTo(together, together);
+        Engine.run(0.1f);
+    }
+
+    [Fact]
+    public void BothHandsHeldOnThePadsStartTheLevel()
+    {
+        Engine.run(1.1f);
+        GameLevel level = manager.levelGOs[0];
+        handsTo(leftPad, rightPad);
+        Engine.run(0.5f);
+        Assert.Same(level.inStartLocationMaterial, level.leftStartLocation.material);
+        handsTo(leftPad, new Vector3(0.5f, 1, 0));
+        Engine.run(0.5f);
+        Assert.False(level.maze.activeSelf);
+        Assert.Same(level.rightStartLocationMaterial, level.rightStartLocation.material);
+        handsTo(leftPad, rightPad);
+        Engine.run(0.65f);
+        Assert.False(level.maze.activeSelf);
+        Engine.run(0.05f);
+        Assert.True(level.maze.activeSelf);
+        Assert.False(level.startLocationParent.activeSelf);
+        Assert.False(GameUtility.Instance.startLevelCanvas.gameObject.activeSelf);
+        Assert.False(GameUtility.Instance.endLevelCanvas.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void TouchingVirusesFinishTheLevelAndOnlyAFasterRunIsANewBest()
+    {
+        StartLevelCanvas start = GameUtility.Instance.startLevelCanvas;
+        EndLevelCanvas end = GameUtility.Instance.endLevelCanvas;
+        Engine.run(1.1f);
+        playLevel(1);
+        float best = manager.levelGOs[0].finalTime;
+        Assert.InRange(best, 1, 1.1f);
+        Assert.Equal(best, PlayerPrefs.GetFloat("lev0HS"));
+        Assert.Equal(start.yourTime.text.Replace("Your", "Best"), end.bestTime.text);
+        Assert.Equal(start.yourTime.text, end.yourTime.text);
+        Assert.True(start.newBestTime.gameObject.activeInHierarchy && end.newBestTime.gameObject.activeInHierarchy);
+        Engine.run(1);
+        Assert.Equal(1, manager.currentLevel);
+        Assert.True(manager.levelGOs[1].gameObject.activeSelf);
+
+        Input.keysDown.Add(KeyCode.Alpha1);
+        Engine.run(4);
+        playLevel(2);
+        Assert.InRange(manager.levelGOs[0].finalTime, 2, 2.1f);
+        Assert.Equal(best, PlayerPrefs.GetFloat("lev0HS"));
+        Assert.False(end.newBestTime.gameObject.activeSelf);
+        Assert.NotEqual(start.yourTime.text.Replace("Your", "Best"), start.bestTime.text);
+    }
+
     [Fact]
     public void VirusesFollowTheirHandsAndRaiseOneHitWhenTheyTouch()
     {
