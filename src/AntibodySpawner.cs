@@ -79,11 +79,13 @@ public class AntibodySpawner : MonoBehaviour
             float speed = Random.value * maxVelocity;
             //add velocity to spawned object
             newAntibody.speed = speed;
+            newAntibody.targetHand = targetHand;
             // The random speed above is used only by the antibody's own homing. This initial drift
             // is 1 unit per second.
             Rigidbody rb = newAntibody.GetComponent<Rigidbody>();
             //spray in random directions
             rb.velocity = Random.onUnitSphere;
+            antibodies.Add(newAntibody);
         }
     }
 

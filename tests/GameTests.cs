@@ -100,6 +100,46 @@ public class GameTests
         Assert.NotEqual(start.yourTime.text.Replace("Your", "Best"), start.bestTime.text);
     }
 
+    static float frameUntil(System.Func<bool> done)
+    {
+        for (int i = 0; i < 9000 && !done(); i++)
+        {
+            Engine.frame();
+        }
+        return Time.time;
+    }
+
+    [Fact]
+    public void AntibodiesSpawnHomeOnTheLeftVirusHurtItAndCanBeStoppedAndDestroyed()
+    {
+        AntibodySpawner spawner = Object.FindObjectOfType<AntibodySpawner>();
+        Virus left = manager.player_SteamVR.leftVirus;
+        Engine.run(1.1f);
+        int count = spawner.antibodies.Count;
+        float first = frameUntil(() => spawner.antibodies.Count > count);
+        Antibody antibody = spawner.antibodies[count];
+        Assert.Equal(25, (antibody.transform.position - spawner.transform.position).sqrMagnitude, 3);
+        Assert.Equal(0.5f, frameUntil(() => spawner.antibodies.Count > count + 1) - first, 2);
+
+        Engine.frame();
+        Assert.Equal((left.transform.position - antibody.transform.position).normalized * antibody.speed, antibody.GetComponent<Rigidbody>().velocity);
+        int oofs = log.ToString().Split("LeftVirus/oof").Length;
+        manager.player_SteamVR.handLeft.position = antibody.transform.position;
+        Engine.frame();
+        Assert.Equal(2.5f, left.currentHealth);
+        Assert.Equal(oofs + 1, log.ToString().Split("LeftVirus/oof").Length);
+
+        spawner.stopSpawning();
+        Engine.run(0.1f);
+        count = spawner.antibodies.Count;
+        Engine.run(1);
+        Assert.Equal(count, spawner.antibodies.Count);
+        Antibody[] all = spawner.antibodies.ToArray();
+        spawner.destroyAllAntibodies();
+        Assert.Empty(spawner.antibodies);
+        Assert.All(all, a => Assert.True(a == null));
+    }
+
     [Fact]
     public void VirusesFollowTheirHandsAndRaiseOneHitWhenTheyTouch()
     {
