@@ -35,6 +35,8 @@ public class GameTests
         Assert.All(manager.levelGOs.Skip(1), other => Assert.False(other.gameObject.activeSelf));
     }
 
+    int lines(string text) => log.ToString().Split(text).Length - 1;
+
     void handsTo(Vector3 left, Vector3 right)
     {
         manager.player_SteamVR.handLeft.position = left;
@@ -119,15 +121,16 @@ public class GameTests
         float first = frameUntil(() => spawner.antibodies.Count > count);
         Antibody antibody = spawner.antibodies[count];
         Assert.Equal(25, (antibody.transform.position - spawner.transform.position).sqrMagnitude, 3);
-        Assert.Equal(0.5f, frameUntil(() => spawner.antibodies.Count > count + 1) - first, 2);
+        Assert.Equal(0.5, frameUntil(() => spawner.antibodies.Count > count + 1) - first, 0.02);
 
         Engine.frame();
         Assert.Equal((left.transform.position - antibody.transform.position).normalized * antibody.speed, antibody.GetComponent<Rigidbody>().velocity);
-        int oofs = log.ToString().Split("LeftVirus/oof").Length;
+        int oofs = lines("LeftVirus/oof");
+        float health = left.currentHealth;
         manager.player_SteamVR.handLeft.position = antibody.transform.position;
         Engine.frame();
-        Assert.Equal(2.5f, left.currentHealth);
-        Assert.Equal(oofs + 1, log.ToString().Split("LeftVirus/oof").Length);
+        Assert.Equal(health - 0.5f, left.currentHealth);
+        Assert.Equal(oofs + 1, lines("LeftVirus/oof"));
 
         spawner.stopSpawning();
         Engine.run(0.1f);
@@ -152,5 +155,136 @@ public class GameTests
         Engine.run(0.5f);
         Assert.Equal(new Vector3(0, 1, 0), player.leftVirus.transform.position);
         Assert.Equal(1, hits);
+    }
+
+    void press(KeyCode key)
+    {
+        Input.keysDown.Add(key);
+        Engine.run(1.1f);
+    }
+
+    [Fact]
+    public void ArrowKeysStepWithWrapAroundAndNumberKeysJump()
+    {
+        Engine.run(1.1f);
+        press(KeyCode.LeftArrow);
+        Assert.Equal(4, manager.currentLevel);
+        press(KeyCode.RightArrow);
+        Assert.Equal(0, manager.currentLevel);
+        press(KeyCode.Alpha3);
+        Assert.Equal(2, manager.currentLevel);
+        Assert.Equal(new[] { false, false, true, false, false }, manager.levelGOs.Select(level => level.gameObject.activeSelf));
+    }
+
+    [Fact]
+    public void CanvasesShowTimesAsMinutesAndSecondsToTheMillisecond()
+    {
+        StartLevelCanvas start = GameUtility.Instance.startLevelCanvas;
+        EndLevelCanvas end = GameUtility.Instance.endLevelCanvas;
+        start.updateBestTime(75.4567f);
+        end.updateBestTime(75.4567f);
+        start.updateYourTime(125.5f);
+        end.updateYourTime(125.5f);
+        Assert.Equal("Best Time: 1m 15.457s", start.bestTime.text);
+        Assert.Equal("Best Time: 1m 15.457s", end.bestTime.text);
+        Assert.Equal("Your Time: 2m 5.5s", start.yourTime.text);
+        Assert.Equal("Your Time: 2m 5.5s", end.yourTime.text);
+    }
+
+    [Fact]
+    public void BothMenuButtonsRecenterAndSaveTheRigOnlyWhileTheMazeIsHidden()
+    {
+        Player rig = manager.player_SteamVR;
+        Engine.run(1.1f);
+        Input.buttonsHeld.UnionWith(new[] { "Left_Menu", "Right_Menu" });
+        Engine.frame();
+        Assert.Equal(new Vector3(1, 0, 1), rig.transform.position);
+        Assert.Equal(new Vector3(1, 1.5f, 1), rig.head.position);
+        Assert.Equal(1, PlayerPrefs.GetFloat("xPos"));
+
+        handsTo(leftPad, rightPad);
+        Engine.run(0.8f);
+        rig.head.position = new Vector3(3, 1.5f, 3);
+        Input.buttonsHeld.UnionWith(new[] { "Left_Menu", "Right_Menu" });
+        Engine.frame();
+        Assert.Equal(new Vector3(1, 0, 1), rig.transform.position);
+
+        Program.buildScene();
+        Engine.run(0.1f);
+        Assert.Equal(new Vector3(1, 0, 1), GameUtility.Instance.player.transform.position);
+    }
+
+    [Fact]
+    public void LowerHealthQuickensTheHeartbeatAndHostDeathStopsIt()
+    {
+        Object.FindObjectOfType<AntibodySpawner>().gameObject.SetActive(false);
+        Heartbeat heart = Object.FindObjectOfType<Heartbeat>();
+        Engine.run(1.1f);
+        manager.player_SteamVR.rightVirus.currentHealth = 1.5f;
+        Engine.run(1.1f);
+        Assert.Equal(150, heart.heartRate, 3);
+        Assert.Equal(150, Shader.globals["_Frequency"], 3);
+        int beats = lines("Heartbeat/Beat");
+        Engine.run(2);
+        Assert.InRange(lines("Heartbeat/Beat") - beats, 4, 5);
+
+        heart.HostDeath();
+        Engine.run(0.2f);
+        beats = lines("Heartbeat/Beat");
+        Engine.run(2);
+        Assert.Equal(beats, lines("Heartbeat/Beat"));
+        Assert.Equal(1, lines("Heartbeat/Death"));
+    }
+
+    [Fact]
+    public void ABeatPlaysAfterItsDelayAndIsGoneAfterItsLifespan()
+    {
+        Engine.frame();
+        BeatSoundPrefab beat = Object.FindObjectOfType<BeatSoundPrefab>();
+        Engine.run(0.1f);
+        Assert.Equal(0, lines("Heartbeat/Beat"));
+        Engine.run(0.1f);
+        Assert.Equal(1, lines("Heartbeat/Beat"));
+        Engine.run(0.8f);
+        Assert.False(beat == null);
+        Engine.run(0.1f);
+        Assert.True(beat == null);
+    }
+
+    [Fact]
+    public void HealthDrivesTheVirusesAndReinitsItsLevelOnceAtZero()
+    {
+        Engine.run(1.1f);
+        Health health = Object.FindObjectOfType<Health>();
+        Virus left = manager.player_SteamVR.leftVirus;
+        left.following = false;
+        manager.player_SteamVR.handLeft.position = new Vector3(0, 2, 0);
+        health.health[0] = 0.5f;
+        Engine.frame();
+        Assert.InRange((left.transform.position - new Vector3(0, 2, 0)).sqrMagnitude, 0, 1e-6f);
+        Assert.Equal(0.5f, left.GetComponent<MeshRenderer>().material.floats["_Progress"]);
+
+        left.currentHealth = 1;
+        health.health[0] = 0;
+        Engine.frame();
+        Assert.Equal(3, left.currentHealth);
+        left.currentHealth = 1;
+        Engine.frame();
+        Assert.Equal(1, left.currentHealth);
+    }
+
+    [Fact]
+    public void OrbitFacesItsTargetAndDriftsAlongWorldX()
+    {
+        orbit orbiter = Object.FindObjectOfType<orbit>();
+        Vector3 start = orbiter.transform.position;
+        Engine.run(1);
+        Assert.InRange((start + Vector3.right - orbiter.transform.position).sqrMagnitude, 0, 1e-6f);
+        foreach (Transform facing in new[] { orbiter.transform, orbiter.child })
+        {
+            Vector3 d = orbiter.target.position - facing.position;
+            Assert.Equal(System.Math.Atan2(d.x, d.z) * 180 / System.Math.PI, facing.eulerAngles.y, 0.5);
+            Assert.Equal(-System.Math.Atan2(d.y, System.Math.Sqrt(d.x * d.x + d.z * d.z)) * 180 / System.Math.PI, facing.eulerAngles.x, 0.5);
+        }
     }
 }

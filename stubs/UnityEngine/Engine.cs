@@ -53,7 +53,7 @@ namespace UnityEngine
         {
             frameCount++;
             Time.time = frameCount * Time.deltaTime;
-            foreach (MonoBehaviour b in behaviours().Where(b => b.started))
+            foreach (MonoBehaviour b in active<MonoBehaviour>().Where(b => b.started))
             {
                 call(b, "FixedUpdate");
             }
@@ -62,7 +62,7 @@ namespace UnityEngine
                 body.transform.position += body.velocity * Time.deltaTime;
             }
             contacts();
-            foreach (MonoBehaviour b in behaviours())
+            foreach (MonoBehaviour b in active<MonoBehaviour>())
             {
                 if (!b.started && b.enabled && b.gameObject.activeInHierarchy)
                 {
@@ -70,7 +70,7 @@ namespace UnityEngine
                     call(b, "Start");
                 }
             }
-            foreach (MonoBehaviour b in behaviours().Where(b => b.started))
+            foreach (MonoBehaviour b in active<MonoBehaviour>().Where(b => b.started))
             {
                 call(b, "Update");
             }
@@ -104,9 +104,7 @@ namespace UnityEngine
             }
         }
 
-        static List<MonoBehaviour> behaviours() => active<MonoBehaviour>().ToList();
-
-        static IEnumerable<T> active<T>() => objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components.OfType<T>()).ToList();
+        static List<T> active<T>() => objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components.OfType<T>()).ToList();
 
         // Calls a message such as Update on a behaviour that is enabled on an active object. As in
         // the engine, an exception is shown and the game goes on.

@@ -154,7 +154,7 @@ namespace UnityEngine
         public void StartCoroutine(IEnumerator routine) => Engine.startRoutine(this, routine);
     }
 
-    public enum Space { World, Self }
+    public enum Space { World }
 
     // Children keep their offset when their parent moves; a parent's rotation doesn't turn them.
     public class Transform : Component
