@@ -135,8 +135,9 @@ public class GameLevel : MonoBehaviour
         GameUtility.Instance.startLevelCanvas.transform.rotation = startCanvasLocation.rotation;
         finalTime = Time.time - startTime;
         alreadyStarted = false;
-        // Strictly less, so matching the best time does not count as a new best.
-        if (finalTime < highScore)
+        // Only a finished run (the viruses touched) can be a best; a level left by key is not
+        // timed. Strictly less, so matching the best time does not count as a new best.
+        if (GameUtility.Instance.gameManager.heardLevelEnd && finalTime < highScore)
         {
             PlayerPrefs.SetFloat("lev" + GameUtility.Instance.gameManager.currentLevel + "HS", finalTime);
             highScore = finalTime;

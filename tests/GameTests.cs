@@ -169,6 +169,7 @@ public class GameTests
         Engine.run(1.1f);
         press(KeyCode.LeftArrow);
         Assert.Equal(4, manager.currentLevel);
+        Assert.Equal(0, PlayerPrefs.GetFloat("lev0HS"));
         press(KeyCode.RightArrow);
         Assert.Equal(0, manager.currentLevel);
         press(KeyCode.Alpha3);
