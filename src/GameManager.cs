@@ -182,9 +182,14 @@ public class GameManager : MonoBehaviour
             }
     }
 
+    Coroutine levelChange;
+
     public void changeGameLevel(int levelNumber)
     {
-        StartCoroutine(doChangeLevel(levelNumber));
+        // A change still in its one-second pause gives way to the new one, so one level inits.
+        if (levelChange != null)
+            StopCoroutine(levelChange);
+        levelChange = StartCoroutine(doChangeLevel(levelNumber));
     }
 
     IEnumerator doChangeLevel(int levelNumber)

@@ -172,6 +172,8 @@ public class GameTests
         Assert.Equal(0, PlayerPrefs.GetFloat("lev0HS"));
         press(KeyCode.RightArrow);
         Assert.Equal(0, manager.currentLevel);
+        Input.keysDown.Add(KeyCode.Alpha2);
+        Engine.run(0.3f);
         press(KeyCode.Alpha3);
         Assert.Equal(2, manager.currentLevel);
         Assert.Equal(new[] { false, false, true, false, false }, manager.levelGOs.Select(level => level.gameObject.activeSelf));

@@ -88,11 +88,12 @@ namespace UnityEngine
 
         internal static void log(string line) => output.WriteLine(Time.time.ToString("0.00", CultureInfo.InvariantCulture) + " " + line);
 
-        internal static void startRoutine(Behaviour owner, IEnumerator body)
+        internal static Coroutine startRoutine(Behaviour owner, IEnumerator body)
         {
             Routine r = new Routine { owner = owner, body = body };
             routines.Add(r);
             r.step();
+            return r;
         }
 
         // A coroutine ends with its object's deactivation or destruction.
@@ -173,13 +174,12 @@ namespace UnityEngine
             touching = now;
         }
 
-        class Routine
+        class Routine : Coroutine
         {
             internal Behaviour owner;
             internal IEnumerator body;
             internal int frame;
             internal float until;
-            internal bool done;
 
             // Runs to the next yield; null and WaitForEndOfFrame resume in the next frame.
             internal void step()
@@ -193,6 +193,11 @@ namespace UnityEngine
                 until = body.Current is WaitForSeconds wait ? Time.time + wait.seconds : 0;
             }
         }
+    }
+
+    public class Coroutine
+    {
+        internal bool done;
     }
 
     public static class Time

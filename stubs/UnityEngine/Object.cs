@@ -151,7 +151,9 @@ namespace UnityEngine
     {
         internal bool started;
 
-        public void StartCoroutine(IEnumerator routine) => Engine.startRoutine(this, routine);
+        public Coroutine StartCoroutine(IEnumerator routine) => Engine.startRoutine(this, routine);
+
+        public void StopCoroutine(Coroutine routine) => routine.done = true;
     }
 
     public enum Space { World }
