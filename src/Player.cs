@@ -29,9 +29,9 @@ public class Player : MonoBehaviour
 
     void ResetPlayer()
     {
-        // Using the head-to-rig offset places the head over headStartPos in x and z after the
-        // move.
-        Vector3 startPos = transform.position - head.position;
+        // Using the head-to-rig offset, turned as the rig turns below, places the head over
+        // headStartPos in x and z after the move.
+        Vector3 startPos = Quaternion.Euler(0, headStartPos.eulerAngles.y - head.eulerAngles.y, 0) * (transform.position - head.position);
         float startRotation = transform.eulerAngles.y - head.eulerAngles.y;
 
         // Y is fixed at 0, so the rig stays at floor height.

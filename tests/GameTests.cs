@@ -199,22 +199,24 @@ public class GameTests
     {
         Player rig = manager.player_SteamVR;
         Engine.run(1.1f);
+        rig.head.position = new Vector3(0.5f, 1.5f, 0);
+        rig.head.eulerAngles = new Vector3(0, 90, 0);
         Input.buttonsHeld.UnionWith(new[] { "Left_Menu", "Right_Menu" });
         Engine.frame();
-        Assert.Equal(new Vector3(1, 0, 1), rig.transform.position);
-        Assert.Equal(new Vector3(1, 1.5f, 1), rig.head.position);
-        Assert.Equal(1, PlayerPrefs.GetFloat("xPos"));
+        Assert.Equal(new Vector3(1, 0, 0.5f), rig.transform.position);
+        Assert.InRange((rig.head.position - new Vector3(1, 1.5f, 1)).sqrMagnitude, 0, 1e-6f);
+        Assert.Equal(0.5f, PlayerPrefs.GetFloat("zPos"));
 
         handsTo(leftPad, rightPad);
         Engine.run(0.8f);
         rig.head.position = new Vector3(3, 1.5f, 3);
         Input.buttonsHeld.UnionWith(new[] { "Left_Menu", "Right_Menu" });
         Engine.frame();
-        Assert.Equal(new Vector3(1, 0, 1), rig.transform.position);
+        Assert.Equal(new Vector3(1, 0, 0.5f), rig.transform.position);
 
         Program.buildScene();
         Engine.run(0.1f);
-        Assert.Equal(new Vector3(1, 0, 1), GameUtility.Instance.player.transform.position);
+        Assert.Equal(new Vector3(1, 0, 0.5f), GameUtility.Instance.player.transform.position);
     }
 
     [Fact]

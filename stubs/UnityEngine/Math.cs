@@ -39,6 +39,15 @@ namespace UnityEngine
     public struct Quaternion
     {
         public Vector3 eulerAngles;
+
+        public static Quaternion Euler(float x, float y, float z) => new Quaternion { eulerAngles = new Vector3(x, y, z) };
+
+        // Turns v about the vertical axis alone: only yaw is turned in this game.
+        public static Vector3 operator *(Quaternion q, Vector3 v)
+        {
+            double yaw = q.eulerAngles.y * System.Math.PI / 180;
+            return new Vector3((float)(v.x * System.Math.Cos(yaw) + v.z * System.Math.Sin(yaw)), v.y, (float)(v.z * System.Math.Cos(yaw) - v.x * System.Math.Sin(yaw)));
+        }
     }
 
     public static class Mathf

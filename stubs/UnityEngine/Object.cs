@@ -158,10 +158,10 @@ namespace UnityEngine
 
     public enum Space { World }
 
-    // Children keep their offset when their parent moves; a parent's rotation doesn't turn them.
+    // Children keep their offset when their parent moves, and turn with it about the vertical axis.
     public class Transform : Component
     {
-        public Quaternion rotation;
+        Quaternion worldRotation;
         public Vector3 localScale = new Vector3(1, 1, 1);
         internal List<Transform> children = new List<Transform>();
         Transform parentTransform;
@@ -192,7 +192,22 @@ namespace UnityEngine
             }
         }
 
-        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation.eulerAngles = value; }
+        public Quaternion rotation
+        {
+            get => worldRotation;
+            set
+            {
+                Quaternion turn = Quaternion.Euler(0, value.eulerAngles.y - worldRotation.eulerAngles.y, 0);
+                worldRotation = value;
+                foreach (Transform child in children)
+                {
+                    child.position = position + turn * (child.position - position);
+                    child.eulerAngles += turn.eulerAngles;
+                }
+            }
+        }
+
+        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value.x, value.y, value.z); }
 
         public void LookAt(Transform target)
         {
