@@ -110,6 +110,7 @@ public class AntibodySpawner : MonoBehaviour
             // Aims from the spawner's position, not the antibody's, so the path runs parallel to
             // the spawner-to-hand line.
             rb.velocity = (targetHand.transform.position - transform.position).normalized * speed;
+            antibodies.Add(newAntibody);
         }
     }
 
